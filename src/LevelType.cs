@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelType : MonoBehaviour 
+{
+    public bool IsEasy;
+}
