@@ -23,7 +23,7 @@ public class GenerateLevelJson : MonoBehaviour
             var holes = levelPieceObject.Find("Holes");
             var portals = levelPieceObject.Find("Portals");
             var diamonds = levelPieceObject.Find("Diamonds");
-            jsonString += "\n\t\t\t\"IsEasyPiece\" : " + levelPiece.GetComponent<LevelType>().IsEasy + ", \n";
+            jsonString += "\n\t\t\t\"IsEasyPiece\" : " + (levelPiece.GetComponent<LevelType>().IsEasy ? "true" : "false") + ", \n";
             jsonString += "\n\t\t\t\"LevelStartPosition\" : " + levelStart.localPosition.z + ", \n";
             jsonString += "\n\t\t\t\"LevelEndPosition\" : " + levelEnd.localPosition.z + ", \n";
             jsonString += "\n\t\t\t\"Spikes\":\n\t\t\t[";

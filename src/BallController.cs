@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BallController : Singleton<BallController>
+{
+    public float forwardSpeed;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DiamondController : MonoBehaviour
+{
+    public void Reset()
+    {
+    }
+}

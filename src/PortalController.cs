@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PortalController : MonoBehaviour
+{
+    public void Reset()
+    {
+    }
+}

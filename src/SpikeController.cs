@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SpikeController : MonoBehaviour
+{
+    public void Reset()
+    {
+    }
+}
