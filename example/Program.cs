@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -141,7 +142,7 @@ public static class Program
         }
     }
 
-    static string Points<T>(System.Collections.Generic.IEnumerable<T> elements) where T : Component
+    static string Points<T>(IEnumerable<T> elements) where T : Component
     {
         return string.Join(" ", elements.Select(e => $"({e.transform.localPosition.x}, {e.transform.localPosition.z})"));
     }
