@@ -137,13 +137,13 @@ public static class Program
         {
             var model = piece.levelPieceModel;
             Console.WriteLine($"   piece {model.LevelPieceIndex} ({(model.IsEasy ? "easy" : "hard")}) at z {piece.transform.position.z:0.#}, end {piece.levelEndBorder.transform.position.z:0.#}:"
-                + $" spikes {Points(piece.spikes)}, holes {Points(piece.holes)} scaled {string.Join(" ", piece.holes.Select(h => $"({h.transform.localScale.x}, {h.transform.localScale.z})"))},"
+                + $" spikes {Points(piece.spikes)}, holes {Points(piece.holes)} scaled {Points(piece.holes, t => t.localScale)},"
                 + $" portals {Points(piece.portals)}, diamond {Points(piece.diamonds)}");
         }
     }
 
-    static string Points<T>(IEnumerable<T> elements) where T : Component
+    static string Points<T>(IEnumerable<T> elements, Func<Transform, Vector3> value = null) where T : Component
     {
-        return string.Join(" ", elements.Select(e => $"({e.transform.localPosition.x}, {e.transform.localPosition.z})"));
+        return string.Join(" ", elements.Select(e => value?.Invoke(e.transform) ?? e.transform.localPosition).Select(v => $"({v.x}, {v.z})"));
     }
 }
