@@ -100,12 +100,15 @@ public static class Program
         Console.WriteLine("6. Continue after a crash:");
         Run(0.5f);
         score.CurrentScore = 5;
+        game.GameState = GameManager.State.Failed;
         game.GameState = GameManager.State.ContinueGameScreen;
         PrintLevel();
         game.GameState = GameManager.State.ContinueAfterFail;
         PrintLevel();
         game.GameState = GameManager.State.Playing;
-        Console.WriteLine($"   score {score.CurrentScore}");
+        Console.WriteLine($"   score {score.CurrentScore}, run 2 s:");
+        Run(2);
+        PrintLevel();
         Console.WriteLine("7. Fail:");
         score.CurrentScore = 7;
         game.GameState = GameManager.State.Failed;

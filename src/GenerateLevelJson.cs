@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class GenerateLevelJson : MonoBehaviour
@@ -24,8 +25,8 @@ public class GenerateLevelJson : MonoBehaviour
             var portals = levelPieceObject.Find("Portals");
             var diamonds = levelPieceObject.Find("Diamonds");
             jsonString += "\n\t\t\t\"IsEasyPiece\" : " + (levelPiece.GetComponent<LevelType>().IsEasy ? "true" : "false") + ", \n";
-            jsonString += "\n\t\t\t\"LevelStartPosition\" : " + levelStart.localPosition.z + ", \n";
-            jsonString += "\n\t\t\t\"LevelEndPosition\" : " + levelEnd.localPosition.z + ", \n";
+            jsonString += "\n\t\t\t\"LevelStartPosition\" : " + levelStart.localPosition.z.ToString(CultureInfo.InvariantCulture) + ", \n";
+            jsonString += "\n\t\t\t\"LevelEndPosition\" : " + levelEnd.localPosition.z.ToString(CultureInfo.InvariantCulture) + ", \n";
             jsonString += "\n\t\t\t\"Spikes\":\n\t\t\t[";
             foreach (Transform spike in spikes)
             {
@@ -35,8 +36,8 @@ public class GenerateLevelJson : MonoBehaviour
                 jsonString += "\n\t\t\t\t{";
                 jsonString += "\n\t\t\t\t\t\"Position\":";
                 jsonString += "\n\t\t\t\t\t\t{";
-                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + spike.transform.localPosition.x + ", ";
-                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + spike.transform.localPosition.z;
+                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + spike.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + ", ";
+                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + spike.transform.localPosition.z.ToString(CultureInfo.InvariantCulture);
                 jsonString += "\n\t\t\t\t\t\t}";
                 jsonString += "\n\t\t\t\t},";
             }
@@ -54,13 +55,13 @@ public class GenerateLevelJson : MonoBehaviour
                 jsonString += "\n\t\t\t\t{";
                 jsonString += "\n\t\t\t\t\t\"Position\":";
                 jsonString += "\n\t\t\t\t\t\t{";
-                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + hole.transform.localPosition.x + ", ";
-                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + hole.transform.localPosition.z;
+                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + hole.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + ", ";
+                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + hole.transform.localPosition.z.ToString(CultureInfo.InvariantCulture);
                 jsonString += "\n\t\t\t\t\t\t},";
                 jsonString += "\n\t\t\t\t\t\"Scale\":";
                 jsonString += "\n\t\t\t\t\t\t{";
-                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + hole.transform.localScale.x + ", ";
-                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + hole.transform.localScale.z;
+                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + hole.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + ", ";
+                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + hole.transform.localScale.z.ToString(CultureInfo.InvariantCulture);
                 jsonString += "\n\t\t\t\t\t\t}";
                 jsonString += "\n\t\t\t\t},";
             }
@@ -78,8 +79,8 @@ public class GenerateLevelJson : MonoBehaviour
                 jsonString += "\n\t\t\t\t{";
                 jsonString += "\n\t\t\t\t\t\"Position\":";
                 jsonString += "\n\t\t\t\t\t\t{";
-                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + portal.transform.localPosition.x + ", ";
-                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + portal.transform.localPosition.z;
+                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + portal.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + ", ";
+                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + portal.transform.localPosition.z.ToString(CultureInfo.InvariantCulture);
                 jsonString += "\n\t\t\t\t\t\t}";
                 jsonString += "\n\t\t\t\t},";
             }
@@ -97,8 +98,8 @@ public class GenerateLevelJson : MonoBehaviour
                 jsonString += "\n\t\t\t\t{";
                 jsonString += "\n\t\t\t\t\t\"Position\":";
                 jsonString += "\n\t\t\t\t\t\t{";
-                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + diamond.transform.localPosition.x + ", ";
-                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + diamond.transform.localPosition.z;
+                jsonString += "\n\t\t\t\t\t\t\t \"x\": " + diamond.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + ", ";
+                jsonString += "\n\t\t\t\t\t\t\t \"z\": " + diamond.transform.localPosition.z.ToString(CultureInfo.InvariantCulture);
                 jsonString += "\n\t\t\t\t\t\t}";
                 jsonString += "\n\t\t\t\t},";
             }

@@ -51,6 +51,7 @@ public class LevelManager : Singleton<LevelManager>
                         if (prevState != GameManager.State.ContinueAfterFail) InitializeLevel();
                         break;
                     case GameManager.State.ContinueAfterFail:
+                        CancelInvoke("ClearLevel");
                         ClearNearObjects();
                         break;
                     case GameManager.State.Failed:
@@ -140,6 +141,8 @@ public class LevelManager : Singleton<LevelManager>
     public void InitializeLevel()
     {
         alreadyUsedResque = false;
+        CancelInvoke("ClearLevel");
+        ClearLevel();
         loadedLevelPieces.Clear();
         ClearLoadedLevelModels();
         RandomizeLevel();

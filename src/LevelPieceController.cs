@@ -84,9 +84,9 @@ public class LevelPieceController : MonoBehaviour
 
     public void Reset()
     {
-        portals.Clear();
-        holes.Clear();
-        spikes.Clear();
-        diamonds.Clear();
+        portals?.Clear();
+        holes?.Clear();
+        spikes?.Clear();
+        diamonds?.Clear();
     }  
 }

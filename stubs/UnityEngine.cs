@@ -58,6 +58,11 @@ namespace UnityEngine
             invokes.Add((behaviour, method, gameTime + time));
         }
 
+        internal static void CancelInvoke(MonoBehaviour behaviour, string method)
+        {
+            invokes.RemoveAll(i => i.behaviour == behaviour && i.method == method);
+        }
+
         // Awake runs once, when an object is first active outside a scene's loading.
         internal static void Awaken(GameObject obj)
         {
@@ -229,6 +234,11 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             Engine.Invoke(this, methodName, time);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            Engine.CancelInvoke(this, methodName);
         }
     }
 

@@ -131,10 +131,12 @@ public class JobTests
         var obstacles = pieces.SelectMany(Obstacles).ToList();
         var near = obstacles.Where(o => o.transform.position.z > -5 && o.transform.position.z < 3).ToList();
 
+        game.GameState = Failed;
         game.GameState = ContinueGameScreen;
         Assert.Equal(0, Time.timeScale);
         game.GameState = ContinueAfterFail;
         game.GameState = Playing;
+        Program.Run(1.6f);
 
         Assert.NotEmpty(near);
         Assert.All(near, o => Assert.False(o.gameObject.activeSelf));
@@ -164,6 +166,12 @@ public class JobTests
         game.GameState = Playing;
         Assert.Equal(0, score.CurrentScore);
         Assert.Equal(new[] { true, true }, Program.LoadedPieces().Select(p => p.levelPieceModel.IsEasy));
+
+        game.GameState = Failed;
+        game.GameState = RestartScreen;
+        game.GameState = Playing;
+        Program.Run(1.6f);
+        Assert.Equal(2, Program.LoadedPieces().Length);
     }
 
     [Fact]

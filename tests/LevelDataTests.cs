@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -38,7 +39,12 @@ public class LevelDataTests
         var generator = new GameObject("Generator").AddComponent<GenerateLevelJson>();
         generator.levelPieces = new[] { easy, Piece(false, 0, 10) };
 
-        var pieces = new JSONObject(generator.GenerateJson())["LevelPieces"].list;
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("") { NumberFormat = { NumberDecimalSeparator = "," } };
+        var json = generator.GenerateJson();
+        CultureInfo.CurrentCulture = culture;
+
+        var pieces = new JSONObject(json)["LevelPieces"].list;
 
         Assert.True(pieces[0]["IsEasyPiece"].b);
         Assert.Equal(-1.5f, pieces[0]["LevelStartPosition"].n);
