@@ -53,8 +53,7 @@ public class AudioManager : Singleton<AudioManager>
     {
         get
         {
-            bool enabled = PlayerPrefs.GetInt(kSoundEnabledKey, 1) == 1;
-            return enabled;
+            return PlayerPrefs.GetInt(kSoundEnabledKey, 1) == 1;
         }
         set
         {

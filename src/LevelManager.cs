@@ -75,10 +75,8 @@ public class LevelManager : Singleton<LevelManager>
                 LevelPieceController levelPieceController = loadedLevelPieces[i];
                 if (!levelPieceController.gameObject.activeSelf) continue;
 
-                Vector3 delta = levelPieceController.transform.position;               
                 //Move for level pieces coming at ball
-                delta -= deltaPosition;
-                levelPieceController.transform.position = delta;
+                levelPieceController.transform.position -= deltaPosition;
             }
         }
     }
