@@ -22,10 +22,10 @@ public class GameManager : Singleton<GameManager>
         {
             if (gameState != value)
             {
-                State temp = gameState;
+                State previousState = gameState;
                 gameState = value;
                 if (gameStateChangedEvent != null)
-                    gameStateChangedEvent(temp, gameState);
+                    gameStateChangedEvent(previousState, gameState);
             }
         }
         get
