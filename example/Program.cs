@@ -75,18 +75,18 @@ public static class Program
         score.scoreChanged += value => Console.WriteLine($"   score {value}");
         audio.soundEnableDisable += enabled => Console.WriteLine($"   sound enabled {enabled}");
 
-        Console.WriteLine($"1. Start: state {game.GameState}, time scale {Time.timeScale}, sleep timeout {Screen.sleepTimeout}");
-        Console.WriteLine("2. Play:");
+        Console.WriteLine($"Start: state {game.GameState}, time scale {Time.timeScale}, sleep timeout {Screen.sleepTimeout}");
+        Console.WriteLine("Play:");
         score.CurrentScore = 3;
         game.GameState = GameManager.State.Playing;
         PrintLevel();
-        Console.WriteLine("3. Run 1 s:");
+        Console.WriteLine("Run 1 s:");
         Run(1);
         PrintLevel();
-        Console.WriteLine("4. Endless level, run 4.5 s more:");
+        Console.WriteLine("Endless level, run 4.5 s more:");
         Run(4.5f);
         PrintLevel();
-        Console.WriteLine("5. Steer: press at x 100, drag to 130, release");
+        Console.WriteLine("Steer: press at x 100, drag to 130, release");
         Input.mouseButtonHeld = true;
         Input.mousePosition = new Vector3(100, 0, 0);
         Engine.Frame(FrameTime);
@@ -97,7 +97,7 @@ public static class Program
         Input.mouseButtonHeld = false;
         Engine.Frame(FrameTime);
         Console.WriteLine($"   DeltaTouchX {input.DeltaTouchX}");
-        Console.WriteLine("6. Continue after a crash:");
+        Console.WriteLine("Continue after a crash:");
         Run(0.5f);
         score.CurrentScore = 5;
         game.GameState = GameManager.State.Failed;
@@ -109,7 +109,7 @@ public static class Program
         Console.WriteLine($"   score {score.CurrentScore}, run 2 s:");
         Run(2);
         PrintLevel();
-        Console.WriteLine("7. Fail:");
+        Console.WriteLine("Fail:");
         score.CurrentScore = 7;
         game.GameState = GameManager.State.Failed;
         Console.WriteLine($"   best score {score.BestScore}");
@@ -117,20 +117,20 @@ public static class Program
         Console.WriteLine($"   loaded pieces after 1.4 s: {LoadedPieces().Length}");
         Run(0.2f);
         Console.WriteLine($"   loaded pieces after 1.6 s: {LoadedPieces().Length}");
-        Console.WriteLine("8. Screens:");
+        Console.WriteLine("Screens:");
         game.GameState = GameManager.State.MainScreen;
         game.GameState = GameManager.State.RestartScreen;
         game.GameState = GameManager.State.ContinueGameScreen;
-        Console.WriteLine("9. Sound: play UiTap, turn sound off, play UiTap, turn it on");
+        Console.WriteLine("Sound: play UiTap, turn sound off, play UiTap, turn it on");
         audio.PlaySound(AudioManager.SoundType.UiTap);
         audio.EnableDisableSound();
         audio.PlaySound(AudioManager.SoundType.UiTap);
         audio.EnableDisableSound();
-        Console.WriteLine("10. Score: the best score is kept, then forgotten");
+        Console.WriteLine("Score: the best score is kept, then forgotten");
         Console.WriteLine($"   best score {score.BestScore}");
         score.ClearScorePrefs();
         Console.WriteLine($"   best score {score.BestScore}");
-        Console.WriteLine("12. Game state: setting ContinueGameScreen again announces nothing");
+        Console.WriteLine("Game state: setting ContinueGameScreen again announces nothing");
         game.GameState = GameManager.State.ContinueGameScreen;
     }
 

@@ -7,12 +7,12 @@ using Xunit;
 using static GameManager.State;
 
 // Each test runs on a fresh scene from the start's own LoadScene, after its first frame.
-public class JobTests
+public class GameTests
 {
     GameManager game;
     ScoreManager score;
 
-    public JobTests()
+    public GameTests()
     {
         PlayerPrefs.DeleteKey("SoundEnabled");
         PlayerPrefs.DeleteKey("BestScore");
